@@ -27,7 +27,7 @@ namespace X3000_ControlCenterData
             }
             try
             {
-                var paramIni = new IniFile(kassenverzeichnis + "\\param.ini");
+                var paramIni = new IniFile(paramIniPath);
                 var sqlDatabase = paramIni.ReadValue("SQL", "DATENBANK");
                 var sqlServer = paramIni.ReadValue("SQL", "SQLSERVER");
                 // Only the text before the first ';' is used. For PostgreSQL it is lower-cased and
@@ -338,7 +338,7 @@ namespace X3000_ControlCenterData
                             if (ws.Transfer == 21)
                             {
                                 if ((File.Exists(Path.Combine(_kassenverzeichnis, "X3000Bondisplay.exe"))) ||
-                                    (File.Exists(Path.Combine(_kassenverzeichnis, @"wkcsetup\X3000Bondisplay.exe"))))
+                                    (File.Exists(Path.Combine(_kassenverzeichnis, "wkcsetup", "X3000Bondisplay.exe"))))
                                 {
                                     processList.Add(new ModulModel
                                     {
