@@ -77,7 +77,7 @@ namespace X3000_ControlCenterData.Tests
             using (var db = register.Open())
             {
                 Assert.True(db.UpdateLizenznummer("AB'12"));
-                Assert.Equal(2L, register.Scalar("SELECT count(*) FROM kafasql WHERE falizenznr12 = 'AB''12' AND faablaufdatum = 999999"));
+                Assert.Equal(2L, register.Execute("SELECT count(*) FROM kafasql WHERE falizenznr12 = 'AB''12' AND faablaufdatum = 999999"));
             }
         }
 
@@ -173,25 +173,15 @@ namespace X3000_ControlCenterData.Tests
 
             public clsDBIF_ControlCenter Open() => new clsDBIF_ControlCenter(Folder);
 
-            public void Execute(string sql) => Execute(ConnectionString, sql);
+            public object Execute(string sql) => Execute(ConnectionString, sql);
 
-            public object Scalar(string sql)
-            {
-                using (var connection = new NpgsqlConnection(ConnectionString))
-                using (var command = new NpgsqlCommand(sql, connection))
-                {
-                    connection.Open();
-                    return command.ExecuteScalar();
-                }
-            }
-
-            private static void Execute(string connectionString, string sql)
+            private static object Execute(string connectionString, string sql)
             {
                 using (var connection = new NpgsqlConnection(connectionString))
                 using (var command = new NpgsqlCommand(sql, connection))
                 {
                     connection.Open();
-                    command.ExecuteNonQuery();
+                    return command.ExecuteScalar();
                 }
             }
 
