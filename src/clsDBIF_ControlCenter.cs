@@ -95,6 +95,8 @@ namespace X3000_ControlCenterData
             }
             catch (Exception ex)
             {
+                // A connection opened before the failure is closed, as Dispose can't run.
+                _db?.Close();
                 logger.Error(ex);
                 // The first cause is logged only. Callers get a general message, and the inner
                 // exception is not attached.
