@@ -146,9 +146,9 @@ namespace X3000_ControlCenterData
                         SELECT RTRIM(fataderzeitbeiwsnr) 
                         FROM kafasql 
                         WHERE fakey = 'FA'";
-                    var foo = command.ExecuteScalar()?.ToString();
+                    var derzeitBeiWsNr = command.ExecuteScalar()?.ToString();
                     // Any value that is not empty after the trim, including "0", counts as active.
-                    return !string.IsNullOrEmpty(foo);
+                    return !string.IsNullOrEmpty(derzeitBeiWsNr);
                 }
             }
             catch (Exception ex)
