@@ -194,7 +194,7 @@ namespace X3000_ControlCenterData
                             try { einstellungenAllgemein.Tagesabschluss = reader.GetInt32(reader.GetOrdinal("fataart")); } catch { }
                             // fatauhrz is an HHmm number. 930 is padded to "0930" and gives 09:30
                             // today. A value that is not a valid time leaves the default DateTime.
-                            try { int num; einstellungenAllgemein.TagesabschlussUhrzeit = DateTime.ParseExact((num = reader.GetInt32(reader.GetOrdinal("fatauhrz"))).ToString("D4"), "HHmm", null); } catch { }
+                            try { einstellungenAllgemein.TagesabschlussUhrzeit = DateTime.ParseExact(reader.GetInt32(reader.GetOrdinal("fatauhrz")).ToString("D4"), "HHmm", null); } catch { }
                             try { einstellungenAllgemein.TagesabschlussWSNR = reader.GetInt32(reader.GetOrdinal("fatawsnr")); } catch { }
                             try { einstellungenAllgemein.Lizenzname = reader.GetString(reader.GetOrdinal("faname")).Trim(); } catch { }
                         }
